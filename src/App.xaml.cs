@@ -3,6 +3,7 @@ using SellerApp.Code.ViewModel;
 using SellerApp.Pages;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace SellerApp

@@ -10,7 +10,6 @@ using SellerApp.Code.Extension;
 using SellerApp.Code.ViewModel;
 using SkiaSharp.Views.Forms;
 using SkiaSharp;
-using SellerApp.Code.Classes.Shop;
 
 namespace SellerApp.Views
 {

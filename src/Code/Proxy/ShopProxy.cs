@@ -52,9 +52,9 @@ namespace SellerApp.Code.Proxy {
 						bool isBlocked = content.Value<bool>("is_capacity_blocked");
 						int capacity = content.Value<int>("current_capacity");
 						// A zero or negative capacity counts as blocked even when the flag is
-						// false, e.g. capacity 0 with is_capacity_blocked false gives Blocked.
+						// false, e.g. capacity 0 with is_capacity_blocked false gives HasnotRoom.
 						CurrentCapacityResultCodes code = isBlocked || capacity <= 0 ?
-							CurrentCapacityResultCodes.Blocked : CurrentCapacityResultCodes.Capacity;
+							CurrentCapacityResultCodes.HasnotRoom : CurrentCapacityResultCodes.HasRoom;
 						return new GetCurrentCapacityResponse(code, isBlocked, capacity);
 					} else {
 						return new GetCurrentCapacityResponse(CurrentCapacityResultCodes.Error,

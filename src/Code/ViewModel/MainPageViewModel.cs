@@ -310,7 +310,7 @@ namespace SellerApp.Code.ViewModel
 
                 // A null response or a failed result leaves the local state and the bindings
                 // untouched.
-                if (response != null && response.Code != GetCurrentCapacityResultCodes.FailedGetCurrentCapacity)
+                if (response != null && response.Code != CurrentCapacityResultCodes.Error)
                 {
                     SellerAppContext.Current.User.Shop.TryBlockCapacity(response.IsCapacityBlocked);
 
@@ -482,8 +482,8 @@ namespace SellerApp.Code.ViewModel
             // Check status with server
             EvaluateQrResponse response = shopProxy.EvaluateQr(SellerAppContext.Current.User.Shop.Id, qr.ToString()).Result;
 
-            // Any code other than Invalid counts as a successful read.
-            if (response.Code != EvaluateQrResponseResultCodes.Invalid)
+            // Any code other than Error counts as a successful read.
+            if (response.Code != EvaluateQrResponseCodes.Error)
             {
                 QRCode = new QueueEntryViewModel(response.Entry);
                 // Raises the QR view's bindings on the new instance assigned just above.

@@ -138,7 +138,7 @@ namespace SellerApp.Code.ViewModel
                 // SigninError, so the user gets no feedback.
                 var response = sellerProxy.SigninSeller(Email, Password, SellerAppContext.Current.DeviceToken).Result;
 
-                if (response.Code == Codes.SigninResponceCodes.FailedSignin)
+                if (response.Code == SigninResultCodes.Error)
                 {
                     SigninError?.Invoke(this, new SellerAppEventArgs(response.Message));
                 }

@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace SellerApp.Pages
+{
+    /// <summary>
+    /// Empty page shown while the context loads at start-up.
+    /// </summary>
+    public class BlankPage : ContentPage
+    {
+    }
+}
