@@ -39,11 +39,16 @@ namespace SellerApp.Code.Proxy
 
         protected const string OkResult = "Ok";
 
+        /// <summary>
+        /// Scheme and host of the services addresses.
+        /// </summary>
+        public static string ServicesHost { get; set; } = "https://shopservices.example";
+
         protected string HostDefaultServicesAddress
         {
             get
             {
-                return "https://shopservices.example/wp-content/plugins/shop-web-admin/templates/appservices.php";
+                return ServicesHost + "/wp-content/plugins/shop-web-admin/templates/appservices.php";
             }
         }
 
@@ -51,7 +56,7 @@ namespace SellerApp.Code.Proxy
         {
             get
             {
-                return "https://shopservices.example/wp-content/plugins/shop-web-admin/templates/services.php";
+                return ServicesHost + "/wp-content/plugins/shop-web-admin/templates/services.php";
             }
         }
 
