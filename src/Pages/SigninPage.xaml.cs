@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using SellerApp.Code.Classes;
+using SellerApp.Code.Proxy;
 using SellerApp.Code.ViewModel;
 
 namespace SellerApp.Pages
@@ -73,8 +74,16 @@ namespace SellerApp.Pages
                 });
         }
 
-        private void signinViewModelPasswordRecoveryRequested(object sender, EventArgs e)
+        private async void signinViewModelPasswordRecoveryRequested(object sender, EventArgs e)
         {
+            try
+            {
+                var response = await new SellerProxy().RecoverPassword(SigninViewModel.Email);
+                await DisplayAlert(SellerAppContext.GetTranslation("warning", "Atención"), response.Message, SellerAppContext.GetTranslation("get_back", "Volver"));
+            }
+            catch (Exception)
+            {
+            }
         }
 
         private async void signinViewModelSigninError(object sender, SellerAppEventArgs e)

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SellerApp.Code.Model;
+using SellerApp.Views;
 using ShopServices;
+using Xamarin.Forms;
 
 namespace SellerApp.Tests
 {
@@ -16,9 +18,10 @@ namespace SellerApp.Tests
         public Phone.Phone Phone { get; } = new Phone.Phone();
         public string Screen { get; private set; }
 
-        public Session(bool signedIn = false)
+        public Session(bool signedIn = false, bool newInstall = true)
         {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("sellerapp-").FullName);
+            if (newInstall)
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("sellerapp-").FullName);
             Server = Services.Start();
             if (signedIn)
                 new User { Email = "lucia@tienda.example", Password = "mostrador1" }.SaveUserData().Wait();
@@ -35,6 +38,9 @@ namespace SellerApp.Tests
         /// <summary>The number of the first button or entry whose line holds the text.</summary>
         public int Number(string text) =>
             int.Parse(Regex.Match(Screen.Split('\n').First(l => l.Contains(text) && l.Contains("[")), @"\[(\d+)\]").Groups[1].Value);
+
+        /// <summary>The capacity gauge of the main page, with the figures it shows.</summary>
+        public CapacityView Gauge => ((NavigationPage)Phone.App.MainPage).CurrentPage.FindByName<CapacityView>("capacityView");
 
         public void Dispose()
         {

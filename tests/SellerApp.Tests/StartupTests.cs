@@ -1,7 +1,4 @@
 using SellerApp.Code.Classes;
-using SellerApp.Code.ViewModel;
-using SellerApp.Pages;
-using Xamarin.Forms;
 using Xunit;
 
 namespace SellerApp.Tests
@@ -26,9 +23,34 @@ namespace SellerApp.Tests
                 Assert.Contains("== MainPage ==", session.Screen);
                 Assert.Contains("Lucía Martín", session.Screen);
                 Assert.Contains("canvas ", session.Screen);
-                var viewModel = (MainPageViewModel)((NavigationPage)session.Phone.App.MainPage).CurrentPage.BindingContext;
-                Assert.Equal(5, viewModel.ShopCurrentCapacity);
-                Assert.Equal(20, viewModel.ShopCapacity);
+                Assert.Equal(5, session.Gauge.Value);
+                Assert.Equal(20, session.Gauge.Capacity);
+            }
+        }
+
+        [Fact]
+        public void FirstLaunchTakesTheDefaultLanguageAndTheNextStartReadsItFromTheDatabase()
+        {
+            using (var session = new Session())
+            {
+                Assert.Contains("[3] button Entrar", session.Screen);
+            }
+            using (var offline = new Phone.Phone())
+            {
+                // The server of the first start is gone: the texts come from SQLite.
+                Assert.Contains("[3] button Entrar", offline.Start(SellerApp.Code.Proxy.BaseServiceProxy.ServicesHost));
+            }
+        }
+
+        [Fact]
+        public void ResumeShowsWhatChangedOnTheServer()
+        {
+            using (var session = new Session(signedIn: true))
+            {
+                session.Do("sleep");
+                session.Server.Shop["current_capacity"] = 9;
+                Assert.Contains("== MainPage ==", session.Do("resume"));
+                Assert.Equal(9, session.Gauge.Value);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using Plugin.PushNotification;
 using Plugin.PushNotification.Abstractions;
@@ -117,6 +118,16 @@ namespace SellerApp.Code.Classes
         private void initializeCache()
         {
             var language = DbProvider.LoadLanguage();
+            if (language == null)
+            {
+                // First launch: the server's default language.
+                try
+                {
+                    language = new GeneralProxy().GetLanguages().Result.Languages.Find(lang => lang.IsDefault);
+                }
+                catch
+                { }
+            }
             if (language != null)
             {
                 SetLanguage(language);
@@ -270,8 +281,8 @@ namespace SellerApp.Code.Classes
         /// </summary>
         public void RefreshSubscriptions()
         {
-            MessagingCenter.Send(this, "shop_capacity_changed");
-            MessagingCenter.Send(this, "shop_queue_changed");
+            MessagingCenter.Send<SellerAppContext, IDictionary<string, object>>(this, "shop_capacity_changed", new Dictionary<string, object>());
+            MessagingCenter.Send<SellerAppContext, IDictionary<string, object>>(this, "shop_queue_changed", new Dictionary<string, object>());
         }
     }
 }

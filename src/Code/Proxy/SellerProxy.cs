@@ -16,6 +16,7 @@ namespace SellerApp.Code.Proxy
 
         public static readonly string SigninServiceId = "service_seller_signin";
         public static readonly string UpdatePushTokenServiceId = "service_seller_updatepushtoken";
+        public static readonly string RecoverPasswordServiceId = "service_seller_recoverpassword";
 
 
         #endregion
@@ -64,6 +65,20 @@ namespace SellerApp.Code.Proxy
             });
         }
 
+        public Task<RecoverPasswordResponse> RecoverPassword(string email)
+        {
+            return GetServiceResponse(RecoverPasswordServiceId, new { email = email }, content =>
+            {
+                if (content.HasValues)
+                    return new RecoverPasswordResponse(content.Value<string>("result") == OkResult, content.Value<string>("message"));
+                else
+                    throw new ServiceProxyException("Something went wrong");
+            }, () =>
+            {
+                throw new ServiceProxyException("Something went wrong");
+            });
+        }
+
         #endregion
 
         #region Override from Base
@@ -72,6 +87,7 @@ namespace SellerApp.Code.Proxy
         {
             RegisterEncodedServiceData(SigninServiceId);
             RegisterEncodedServiceData(UpdatePushTokenServiceId);
+            RegisterEncodedServiceData(RecoverPasswordServiceId);
         }
 
         #endregion
