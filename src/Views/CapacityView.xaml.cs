@@ -102,6 +102,8 @@ namespace SellerApp.Views
                 // assignment of a MainPageViewModel adds another subscription.
                 viewModel.CapacityIncreased += mainPageViewModelCapacityChanged;
                 viewModel.CapacityDecreased += mainPageViewModelCapacityChanged;
+                viewModel.CapacityBlocked += mainPageViewModelCapacityChanged;
+                viewModel.CapacityUnblocked += mainPageViewModelCapacityChanged;
                 viewModel.CapacityChangeFailed += mainPageViewModelCapacityChangeFailed;
             }
         }
@@ -245,11 +247,8 @@ namespace SellerApp.Views
 
         private void mainPageViewModelCapacityChanged(object sender, EventArgs e)
         {
-            // Redrawing touches the view, so it is marshalled to the main thread because the event
-            // may arrive on another one.
-            Device.BeginInvokeOnMainThread(() => {
-                this.Activate();
-            });
+            // The server holds the new figures, so they are fetched again before the redraw.
+            this.updateCapacityInfo();
         }
 
         private async void mainPageViewModelCapacityChangeFailed(object sender, SellerAppEventArgs e)

@@ -116,8 +116,11 @@ namespace Phone
                     break;
                 case "move":
                     var sortable = all(topPage()).OfType<ListView>().FirstOrDefault(l => visible(l) && l.Effects.OfType<ListViewSortableEffect>().Any());
+                    var rows = (sortable?.ItemsSource as System.Collections.IList)?.Count ?? 0;
+                    int from = int.Parse(args[0]), to = int.Parse(args[1]);
                     if (!(sortable?.ItemsSource is IOrderable orderable)) Note("no sortable list here");
-                    else orderable.ChangeOrdinal(int.Parse(args[0]) - 1, int.Parse(args[1]) - 1);
+                    else if (from < 1 || to < 1 || from > rows || to > rows) Note($"the list has {rows} rows");
+                    else orderable.ChangeOrdinal(from - 1, to - 1);
                     break;
                 case "scan":
                     var scanner = all(topPage()).OfType<ZXingScannerView>().FirstOrDefault();

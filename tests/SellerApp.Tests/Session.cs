@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using SellerApp.Code.Model;
+using SellerApp.Code.ViewModel;
 using SellerApp.Views;
 using ShopServices;
 using Xamarin.Forms;
@@ -18,11 +19,11 @@ namespace SellerApp.Tests
         public Phone.Phone Phone { get; } = new Phone.Phone();
         public string Screen { get; private set; }
 
-        public Session(bool signedIn = false, bool newInstall = true)
+        public Session(bool signedIn = false, Action<ShopServer> prepare = null)
         {
-            if (newInstall)
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("sellerapp-").FullName);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory("sellerapp-").FullName);
             Server = Services.Start();
+            prepare?.Invoke(Server);
             if (signedIn)
                 new User { Email = "lucia@tienda.example", Password = "mostrador1" }.SaveUserData().Wait();
             Screen = Phone.Start(Server.Address);
@@ -41,6 +42,15 @@ namespace SellerApp.Tests
 
         /// <summary>The capacity gauge of the main page, with the figures it shows.</summary>
         public CapacityView Gauge => ((NavigationPage)Phone.App.MainPage).CurrentPage.FindByName<CapacityView>("capacityView");
+
+        public MainPageViewModel ViewModel => (MainPageViewModel)Gauge.BindingContext;
+
+        /// <summary>A time today, minutes from now (near midnight, the last minutes of today), as the server writes it.</summary>
+        public static string Today(int minutes)
+        {
+            var time = DateTime.Now.AddMinutes(minutes);
+            return (time.Date == DateTime.Today ? time : DateTime.Today.AddMinutes(23 * 60 + 58)).ToString("yyyy-MM-ddTHH:mm:ss");
+        }
 
         public void Dispose()
         {
