@@ -21,5 +21,18 @@ namespace SellerApp.Tests
             Assert.Equal("Hoy a las 9:30 h", summary(0, new DateTime(2026, 12, 13, 9, 30, 0)));
             Assert.Equal("Sin confirmar hora", summary(0));
         }
+
+        [Fact]
+        public void PhonesGetTheSpanishPrefixAndWhatsappIsForMobilesAndForeignNumbers()
+        {
+            QueueEntryViewModel entry(string phone) => new QueueEntryViewModel(new QueueEntry { Phone = phone });
+
+            Assert.Equal("+34 612 345 678", entry(" 612 345 678 ").ComposedPhone);
+            Assert.Equal("+44 7700 900123", entry("+44 7700 900123").ComposedPhone);
+            Assert.True(entry("612 345 678").IsWhatsappEnabled);
+            Assert.True(entry("712 345 678").IsWhatsappEnabled);
+            Assert.True(entry("+44 7700 900123").IsWhatsappEnabled);
+            Assert.False(entry("915 555 010").IsWhatsappEnabled);
+        }
     }
 }

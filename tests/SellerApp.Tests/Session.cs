@@ -37,8 +37,13 @@ namespace SellerApp.Tests
         }
 
         /// <summary>The number of the first button or entry whose line holds the text.</summary>
-        public int Number(string text) =>
-            int.Parse(Regex.Match(Screen.Split('\n').First(l => l.Contains(text) && l.Contains("[")), @"\[(\d+)\]").Groups[1].Value);
+        public int Number(string text) => number(Screen.Split('\n').First(l => l.Contains(text) && l.Contains("[")));
+
+        /// <summary>Opens the main page's tab whose label is given (AFORO, QR, COLA).</summary>
+        public string Tab(string label) =>
+            Do($"tap {number(Screen.Split('\n').SkipWhile(l => l != label).First(l => l.Contains("] button")))}");
+
+        static int number(string line) => int.Parse(Regex.Match(line, @"\[(\d+)\]").Groups[1].Value);
 
         /// <summary>The capacity gauge of the main page, with the figures it shows.</summary>
         public CapacityView Gauge => ((NavigationPage)Phone.App.MainPage).CurrentPage.FindByName<CapacityView>("capacityView");
