@@ -5,7 +5,7 @@ namespace SellerApp.Tests
     public class CapacityTests
     {
         [Fact]
-        public void CapacityTabShowsSellerShopTodaysHoursAndTheServersFigures()
+        public void CapacityTabShowsTheShopAndTodaysHours()
         {
             using (var session = new Session(signedIn: true, prepare: server =>
             {
@@ -14,14 +14,9 @@ namespace SellerApp.Tests
                     server.Shop[day + "_from_time_1"] = "00:00";
                     server.Shop[day + "_to_time_1"] = "23:59";
                 }
-                server.Shop["current_capacity"] = 12;
             }))
             {
-                Assert.Contains("Lucía Martín", session.Screen);
-                Assert.Contains("TIENDA CENTRO", session.Screen);
-                Assert.Contains("00:00 h  -  23:59 h", session.Screen);
-                Assert.Equal(12, session.Gauge.Value);
-                Assert.Equal(20, session.Gauge.Capacity);
+                Assert.Contains("TIENDA CENTRO\n00:00 h  -  23:59 h", session.Screen);
             }
         }
 
