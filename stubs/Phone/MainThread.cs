@@ -15,7 +15,7 @@ namespace Phone
         long lastWork = DateTime.UtcNow.Ticks;
 
         /// <summary>Timers started and not yet ended.</summary>
-        public int ActiveTimers;
+        int activeTimers;
 
         public event Action<Exception> Failed;
 
@@ -56,21 +56,21 @@ namespace Phone
         /// </summary>
         public void WaitSettled(TimeSpan quiet)
         {
-            while (Volatile.Read(ref pending) > 0 || Volatile.Read(ref ActiveTimers) > 0
+            while (Volatile.Read(ref pending) > 0 || Volatile.Read(ref activeTimers) > 0
                    || DateTime.UtcNow - new DateTime(Interlocked.Read(ref lastWork)) < quiet)
                 Thread.Sleep(50);
         }
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
-            Interlocked.Increment(ref ActiveTimers);
+            Interlocked.Increment(ref activeTimers);
             Timer timer = null;
             timer = new Timer(_ => Enqueue(() =>
             {
                 timer.Dispose();
                 if (callback())
                     StartTimer(interval, callback);
-                Interlocked.Decrement(ref ActiveTimers);
+                Interlocked.Decrement(ref activeTimers);
             }), null, interval, Timeout.InfiniteTimeSpan);
         }
 

@@ -172,12 +172,16 @@ namespace Phone
             Note("the app was closed");
         }
 
+        public void OpenLink(Uri uri)
+        {
+            Links.Add(uri.ToString());
+            Note("link opened: " + uri);
+        }
+
         public void Note(string note)
         {
             lock (notes)
                 notes.Add(note);
-            if (note.StartsWith("link opened: "))
-                Links.Add(note.Substring(13));
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 // Part of the phone stand-in: Xamarin.Forms' platform services (main thread, timers, animation ticker, named
 // sizes, links opened), the device's screen figures and the system resources, as an Android phone gives them.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Reflection;
@@ -68,7 +67,7 @@ namespace Phone
 
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
 
-        public void OpenUriAction(Uri uri) => phone.Note("link opened: " + uri);
+        public void OpenUriAction(Uri uri) => phone.OpenLink(uri);
 
         public void QuitApplication() => phone.Close();
 
