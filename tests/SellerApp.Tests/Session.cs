@@ -50,10 +50,13 @@ namespace SellerApp.Tests
 
         public MainPageViewModel ViewModel => (MainPageViewModel)Gauge.BindingContext;
 
-        /// <summary>A time today, minutes from now (near midnight, the last minutes of today), as the server writes it.</summary>
+        /// <summary>
+        /// A time today, minutes from now, as the server writes it: near midnight, the last minutes of today; in the
+        /// hour after midnight, which the app reads as "no time" for appointments, later minutes from one o'clock.
+        /// </summary>
         public static string Today(int minutes)
         {
-            var time = DateTime.Now.AddMinutes(minutes);
+            var time = DateTime.Now.Hour == 0 && minutes > 0 ? DateTime.Today.AddHours(1).AddMinutes(minutes) : DateTime.Now.AddMinutes(minutes);
             return (time.Date == DateTime.Today ? time : DateTime.Today.AddMinutes(23 * 60 + 58)).ToString("yyyy-MM-ddTHH:mm:ss");
         }
 
