@@ -24,6 +24,7 @@ namespace ShopServices
         readonly JObject seller, shop;
         readonly JArray queue, languages, configurationValues;
         long notificationCount;
+        int lastEntryId = 100;
 
         public int Port { get; }
         public string Address => $"http://127.0.0.1:{Port}";
@@ -54,6 +55,7 @@ namespace ShopServices
                 entry.Remove("created_minutes");
                 entry.Remove("dated_minutes");
                 queue.Add(entry);
+                lastEntryId = Math.Max(lastEntryId, (int)entry["ID"]);
             }
         }
 
@@ -80,7 +82,7 @@ namespace ShopServices
         {
             lock (stateLock)
             {
-                var id = queue.Count == 0 ? 101 : queue.Max(e => (int)e["ID"]) + 1;
+                var id = ++lastEntryId;
                 var entry = new JObject
                 {
                     ["ID"] = id, ["entry_timestamp"] = DateTime.Now.ToString(DateFormat), ["entry_type"] = type,
