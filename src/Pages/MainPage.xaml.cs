@@ -152,9 +152,9 @@ namespace SellerApp.Pages
                     // Show QR view
                     currentView = qrView;
                     containerGrid.RaiseChild(currentView);
-                    // Activate runs in the fade continuation, which is not marshalled to the main
-                    // thread, unlike the capacity view's Activate.
-                    currentView.FadeTo(1d, 50).ContinueWith(q => qrView.Activate());
+                    // The fade continuation runs off the UI thread, so Activate is marshalled back
+                    // to the main thread, as the capacity view's is.
+                    currentView.FadeTo(1d, 50).ContinueWith(q => Device.BeginInvokeOnMainThread(qrView.Activate));
                 });
             });
 
@@ -195,7 +195,7 @@ namespace SellerApp.Pages
                     // Show queue view
                     currentView = queueView;
                     containerGrid.RaiseChild(currentView);
-                    currentView.FadeTo(1d, 50).ContinueWith(q => queueView.Activate());
+                    currentView.FadeTo(1d, 50).ContinueWith(q => Device.BeginInvokeOnMainThread(queueView.Activate));
                 });
             });
 

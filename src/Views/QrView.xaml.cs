@@ -123,8 +123,9 @@ namespace SellerApp.Views
         private void scanTimerElapsed(object sender, ElapsedEventArgs e)
         {
             // Unhook the handler before stopping the timer, so a tick already queued on the thread
-            // pool cannot call enableScan a second time.
-            scanTimer.Elapsed -= scanTimerElapsed;
+            // pool cannot call enableScan a second time. The sender is the ticking timer, which the
+            // main thread may already have taken out of scanTimer.
+            ((Timer)sender).Elapsed -= scanTimerElapsed;
 
             deactivateTimers();
             enableScan();
@@ -133,11 +134,11 @@ namespace SellerApp.Views
         /// <summary>
         /// Elimina anterior scanner y crea uno nuevo con 3 intentos en caso de error de acceso a cámara (Realiza tarea en main thread)
         /// </summary>
-        async private void enableScan()
+        private void enableScan()
         {
-            try
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                Device.BeginInvokeOnMainThread(() =>
+                try
                 {
                     try
                     {
@@ -173,20 +174,19 @@ namespace SellerApp.Views
                     scannerView.IsAnalyzing = true;
                     waitActivityIndicator.IsVisible = false;
                     waitActivityIndicator.IsRunning = false;
-                });
-
-            }
-            catch (Exception ex)
-            {
-                maxCount++;
-                if (maxCount == 3)
-                {
-                    await Application.Current.MainPage.DisplayAlert("Atención", "No se puede acceder a la cámara en este momento.", "Volver");
-                    return;
                 }
+                catch (Exception ex)
+                {
+                    maxCount--;
+                    if (maxCount == 0)
+                    {
+                        await Application.Current.MainPage.DisplayAlert("Atención", "No se puede acceder a la cámara en este momento.", "Volver");
+                        return;
+                    }
 
-                tryPrepareScan();
-            }
+                    tryPrepareScan();
+                }
+            });
         }
 
         /// <summary>

@@ -119,7 +119,8 @@ namespace ShopServices
                         var request = decode(form.TryGetValue("service", out service) ? form.GetValueOrDefault("data") : form.GetValueOrDefault("request_id"),
                             context.Request.Headers["Service-Endpoint"], context.Request.Headers["Service-Offset"]);
                         service = service ?? (string)request?["service_name"];
-                        if (request == null)
+                        // The request is signed for the service it names, which must be the one it is sent to.
+                        if (request == null || (string)request["service_name"] != service)
                         {
                             status = 403;
                             reply = refuse("Firma no válida");

@@ -20,6 +20,22 @@ namespace SellerApp.Tests
             }
         }
 
+        /// <summary>A proxy of one encoded service, to read the form it posts.</summary>
+        class EncodedServiceProxy : BaseServiceProxy
+        {
+            protected override void RegisterServices() => RegisterEncodedServiceData("service_test_encoded");
+
+            public string Form(string request) => GetPostDataForService("service_test_encoded", request).ReadAsStringAsync().Result;
+        }
+
+        [Fact]
+        public void EachCallOfAnEncodedServicePostsOnlyItsOwnRequest()
+        {
+            var proxy = new EncodedServiceProxy();
+            proxy.Form("first");
+            Assert.Equal("request_id=second", proxy.Form("second"));
+        }
+
         [Fact]
         public void TranslationsOfTheDefaultLanguageArrive()
         {

@@ -38,6 +38,9 @@ namespace SellerApp.Tests
                 Assert.Contains("image club-gold.png", read);
                 Assert.Contains("image whatsapp.png", read);
                 Assert.Equal(1, (int)session.Server.Queue.First(e => (int)e["ID"] == 101)["is_consumed"]);
+
+                session.Server.Dispose();
+                Assert.Contains("ALERT ¡Ops!:", session.Do($"scan {picture("Q7-101-KD82")}"));
             }
         }
     }

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using ShopServices;
@@ -29,19 +31,35 @@ namespace SellerApp.Tests
         [Fact]
         public void QueueShowsTodaysUpcomingEntriesInTimeOrderAndPullAddsANewCustomer()
         {
-            using (var session = queueTab())
+            // A phone whose culture writes times with a 12-hour clock, its time zone putting it at two in the afternoon:
+            // as text, Carmen's "11:59 PM" comes before Bruno's "2:01 PM".
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern = "h:mm tt";
+            Environment.SetEnvironmentVariable("TZ", $"Etc/GMT{DateTime.UtcNow.Hour - 14:+0;-0}");
+            TimeZoneInfo.ClearCachedData();
+            try
             {
-                Assert.Equal(new[] { "Bruno Díaz", "Ana Pérez", "Carmen Ruiz" }, names(session));
-                Assert.Contains("CITA PREVIA", session.Screen);
-                Assert.Equal(0, session.ViewModel.NewEntriesCount);
+                using (var session = queueTab())
+                {
+                    Assert.Equal(new[] { "Bruno Díaz", "Ana Pérez", "Carmen Ruiz" }, names(session));
+                    Assert.Contains("CITA PREVIA", session.Screen);
+                    Assert.Equal(0, session.ViewModel.NewEntriesCount);
 
-                session.Server.Join("Eva Sanz", "600111222", null, 0);
-                Assert.Contains("Eva Sanz", session.Do("pull"));
-                Assert.Equal(1, session.ViewModel.NewEntriesCount);
+                    session.Server.Join("Eva Sanz", "600111222", null, 0);
+                    Assert.Contains("Eva Sanz", session.Do("pull"));
+                    Assert.Equal(1, session.ViewModel.NewEntriesCount);
 
-                session.Tab("AFORO");
-                session.Tab("COLA");
-                Assert.Equal(0, session.ViewModel.NewEntriesCount);
+                    session.Tab("AFORO");
+                    session.Tab("COLA");
+                    Assert.Equal(0, session.ViewModel.NewEntriesCount);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
             }
         }
 

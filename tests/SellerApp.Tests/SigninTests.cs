@@ -18,6 +18,16 @@ namespace SellerApp.Tests
         }
 
         [Fact]
+        public void SigninWithTheServicesGoneShowsAnAlert()
+        {
+            using (var session = new Session())
+            {
+                session.Server.Dispose();
+                Assert.Contains("ALERT Atención:", session.Do("type 1 lucia@tienda.example", "type 2 mostrador1", "tap 3"));
+            }
+        }
+
+        [Fact]
         public void PasswordRecoveryShowsTheServersMessage()
         {
             using (var session = new Session())

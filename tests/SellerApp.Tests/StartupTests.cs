@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using SellerApp.Code.Classes;
+using Xamarin.Forms;
 using Xunit;
 
 namespace SellerApp.Tests
@@ -51,6 +53,13 @@ namespace SellerApp.Tests
                 session.Server.Shop["current_capacity"] = 9;
                 Assert.Contains("== MainPage ==", session.Do("resume"));
                 Assert.Equal(9, session.Gauge.Value);
+
+                // After the resume, a push message is still forwarded once.
+                var forwarded = 0;
+                MessagingCenter.Subscribe<SellerAppContext, IDictionary<string, object>>(session, "shop_capacity_changed", (context, data) => forwarded++);
+                session.Do("push shop_capacity_changed");
+                MessagingCenter.Unsubscribe<SellerAppContext, IDictionary<string, object>>(session, "shop_capacity_changed");
+                Assert.Equal(1, forwarded);
             }
         }
     }

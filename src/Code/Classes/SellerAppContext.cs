@@ -55,11 +55,15 @@ namespace SellerApp.Code.Classes
 
             BaseServiceProxy.InitializeServiceProxy(Current.DeviceToken, Current.SystemInfo);
             Current.initializeCache();
-            Current.initializePushNotifications(completionSource);
+            // The push handlers are added once a launch; a resume finds push already set up.
+            if (isNewLaunch)
+                Current.initializePushNotifications(completionSource);
+            else
+                tryCompleteTask(completionSource);
 
             // Completes only when a token refresh, a push error or an already present token calls
-            // tryCompleteTask.
-            await completionSource.Task;
+            // tryCompleteTask. The sign-in that follows does not need the UI thread to resume on.
+            await completionSource.Task.ConfigureAwait(false);
             Current.initializeUser();
         }
 
@@ -272,7 +276,7 @@ namespace SellerApp.Code.Classes
             if (completionSource.Task.Status != TaskStatus.RanToCompletion &&
                 completionSource.Task.Status != TaskStatus.Faulted)
             {
-                completionSource.SetResult(true);
+                completionSource.TrySetResult(true);
             }
         }
 

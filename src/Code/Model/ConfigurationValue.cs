@@ -9,7 +9,8 @@ using SellerApp.Code.Proxy;
 namespace SellerApp.Code.Model {
 
 	/// <summary>
-	/// Configuration values are fetched once and cached for the process lifetime.
+	/// Configuration values are fetched once and cached for the process lifetime; a failed fetch
+	/// is not cached, so the next access asks again.
 	/// </summary>
 	public class ConfigurationValue {
 
@@ -24,21 +25,20 @@ namespace SellerApp.Code.Model {
 		[JsonProperty ("configuration_value")]
 		public string Value { get; private set; }
 		public static List<ConfigurationValue> ConfigurationValues =>
-			configurationValues ?? (configurationValues = getConfigurationValues());
+			configurationValues ?? (configurationValues = getConfigurationValues()) ?? new List<ConfigurationValue>();
 
 		#endregion public properties
 
 		private static List<ConfigurationValue> getConfigurationValues () {
 			GeneralProxy proxy = new GeneralProxy();
 			try {
-				// Blocks on the async call via Result; any failure is swallowed and yields an
-				// empty list.
+				// Blocks on the async call via Result; any failure is swallowed and yields null.
 				GetConfigurationValuesRespose response = proxy.GetConfigurationValues().Result;
 				if (response?.Code == GetConfigurationValuesResultCodes.Values) {
 					return response.ConfigurationValues;
 				}
 			} catch (Exception) { }
-			return new List<ConfigurationValue>();
+			return null;
 		}
 
 		public static ConfigurationValue GetConfigurationValue (string key) {

@@ -247,10 +247,11 @@ namespace SellerApp.Code.Proxy
 
         private Func<string[], FormUrlEncodedContent> getResponsePostDataFunction(string[] paramNames, List<KeyValuePair<string, string>> postDataStructure)
         {
+            int fixedCount = postDataStructure.Count;
             return parameters =>
             {
-                if (postDataStructure.Count > 1)
-                    postDataStructure.RemoveRange(1, paramNames.Length);
+                if (postDataStructure.Count > fixedCount)
+                    postDataStructure.RemoveRange(fixedCount, paramNames.Length);
 
                 for (int i = 0; i < parameters.Length; i++)
                     postDataStructure.Add(new KeyValuePair<string, string>(paramNames[i], parameters[i]));

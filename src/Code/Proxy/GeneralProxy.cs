@@ -42,7 +42,7 @@ namespace SellerApp.Code.Proxy
 
         public Task<GetTranslationsResponse> GetTranslations(string langId)
         {
-            FormUrlEncodedContent postContent = GetPostDataForService(GetTranslationsServiceId, composeEncodedRequest(GetLanguagesServiceId, new { lang_id = langId }));
+            FormUrlEncodedContent postContent = GetPostDataForService(GetTranslationsServiceId, composeEncodedRequest(GetTranslationsServiceId, new { lang_id = langId }));
             return GetServiceResponse(postContent, content =>
             {
                 if (content.HasValues)

@@ -479,8 +479,16 @@ namespace SellerApp.Code.ViewModel
         {
             ShopProxy shopProxy = new ShopProxy();
 
-            // Check status with server
-            EvaluateQrResponse response = shopProxy.EvaluateQr(SellerAppContext.Current.User.Shop.Id, qr.ToString()).Result;
+            // Check status with server; a failed call is reported as an Error response with its message.
+            EvaluateQrResponse response;
+            try
+            {
+                response = shopProxy.EvaluateQr(SellerAppContext.Current.User.Shop.Id, qr.ToString()).Result;
+            }
+            catch (Exception ex)
+            {
+                response = new EvaluateQrResponse(EvaluateQrResponseCodes.Error, ex.Message);
+            }
 
             // Any code other than Error counts as a successful read.
             if (response.Code != EvaluateQrResponseCodes.Error)
@@ -675,7 +683,7 @@ namespace SellerApp.Code.ViewModel
         private void executeDeleteQueueEntryCommand(object queueEntry)
         {
             // A non-QueueEntryViewModel argument leaves entry null, and the NullReferenceException
-            // that follows is swallowed by the empty catch.
+            // that follows is reported like any other failure through QueueChangeFailed.
             var entry = queueEntry as QueueEntryViewModel;
 
             try
@@ -692,8 +700,9 @@ namespace SellerApp.Code.ViewModel
                     QueueEntryDeleted?.Invoke(this, new SellerAppQueueEntryEventArgs(entry.Entry));
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                QueueChangeFailed?.Invoke(this, new SellerAppEventArgs(ex.Message));
             }
         }
         #endregion Command implementation
@@ -774,7 +783,7 @@ namespace SellerApp.Code.ViewModel
                                                 || (!entry.AppointedDate.HasValue
                                                     && entry.EntryType != (int)Codes.EntryTypeCodes.WithAppointment
                                                     && entry.CreationDate.Date.Equals(today)))
-                                .OrderBy(entry => entry.AppointedDate?.ToShortTimeString() ?? "23:59:00");
+                                .OrderBy(entry => entry.AppointedDate?.TimeOfDay ?? new TimeSpan(23, 59, 0));
 
             // The first load builds the collection and treats every entry as new. Later refreshes
             // only insert ids that are not already present.

@@ -134,8 +134,7 @@ namespace SellerApp.Code.ViewModel
 
             try
             {
-                // Any exception, including a network failure, is swallowed without raising
-                // SigninError, so the user gets no feedback.
+                // Any exception, including a network failure, raises SigninError with its message.
                 var response = sellerProxy.SigninSeller(Email, Password, SellerAppContext.Current.DeviceToken).Result;
 
                 if (response.Code == SigninResultCodes.Error)
@@ -156,8 +155,9 @@ namespace SellerApp.Code.ViewModel
                     ContinueSigningIn?.Invoke(this, new EventArgs());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                SigninError?.Invoke(this, new SellerAppEventArgs(ex.Message));
             }
             finally
             {
