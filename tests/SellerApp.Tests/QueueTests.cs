@@ -34,6 +34,7 @@ namespace SellerApp.Tests
             // A phone whose culture writes times with a 12-hour clock, its time zone putting it at two in the afternoon:
             // as text, Carmen's "11:59 PM" comes before Bruno's "2:01 PM".
             var culture = CultureInfo.CurrentCulture;
+            var zone = Environment.GetEnvironmentVariable("TZ");
             CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
             CultureInfo.CurrentCulture.DateTimeFormat.ShortTimePattern = "h:mm tt";
             Environment.SetEnvironmentVariable("TZ", $"Etc/GMT{DateTime.UtcNow.Hour - 14:+0;-0}");
@@ -58,7 +59,7 @@ namespace SellerApp.Tests
             finally
             {
                 CultureInfo.CurrentCulture = culture;
-                Environment.SetEnvironmentVariable("TZ", null);
+                Environment.SetEnvironmentVariable("TZ", zone);
                 TimeZoneInfo.ClearCachedData();
             }
         }
