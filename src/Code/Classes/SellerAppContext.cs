@@ -247,11 +247,11 @@ namespace SellerApp.Code.Classes
             CrossPushNotification.Current.OnNotificationReceived += (s, p) =>
             {
                 // The action value becomes the MessagingCenter message name. Messages whose "who"
-                // equals BaseServiceProxy.Token1 are not forwarded.
+                // equals BaseServiceProxy.DeviceToken are not forwarded.
                 if (p.Data.ContainsKey("action"))
                 {
                     //App is foreground
-                    if (!p.Data.ContainsKey("who") || p.Data["who"].ToString() != BaseServiceProxy.Token1)
+                    if (!p.Data.ContainsKey("who") || p.Data["who"].ToString() != BaseServiceProxy.DeviceToken)
                         MessagingCenter.Send(this, p.Data["action"].ToString(), p.Data);
                 }
             };

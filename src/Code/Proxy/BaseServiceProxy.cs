@@ -30,8 +30,8 @@ namespace SellerApp.Code.Proxy
 
         #region Tokens to authentication POsting
 
-        public static string Token1 { get; private set; }
-        public static string Token2 { get; private set; }
+        public static string DeviceToken { get; private set; }
+        public static string SystemInfo { get; private set; }
 
         #endregion
 
@@ -92,12 +92,12 @@ namespace SellerApp.Code.Proxy
         /// <summary>
         /// Initialize the service proxy client with tokens.
         /// </summary>
-        /// <param name="token1">Token 1.</param>
-        /// <param name="token2">Token 2.</param>
-        public static void InitializeServiceProxy(string token1, string token2)
+        /// <param name="deviceToken">Device token.</param>
+        /// <param name="systemInfo">System info.</param>
+        public static void InitializeServiceProxy(string deviceToken, string systemInfo)
         {
-            BaseServiceProxy.Token1 = token1;
-            BaseServiceProxy.Token2 = token2;
+            BaseServiceProxy.DeviceToken = deviceToken;
+            BaseServiceProxy.SystemInfo = systemInfo;
         }
 
         #endregion
@@ -170,8 +170,8 @@ namespace SellerApp.Code.Proxy
             {
                 alternativeUrl = alternativeUrl ?? HostDefaultServicesAddress;
 
-                postContent.Headers.Add("Service-Endpoint", Token1);
-                postContent.Headers.Add("Service-Offset", Token2);
+                postContent.Headers.Add("Service-Endpoint", DeviceToken);
+                postContent.Headers.Add("Service-Offset", SystemInfo);
                 using (var response = httpClient.PostAsync(alternativeUrl, postContent).Result)
                 {
                     return manageServiceResponse(successMethod, nonSuccessMethod, response, isJson);
@@ -411,7 +411,7 @@ namespace SellerApp.Code.Proxy
 
         private static string getSigningToken(string serviceName)
         {
-            var token = string.Format("{0}{1}{2}", serviceName, Token1, Token2);
+            var token = string.Format("{0}{1}{2}", serviceName, DeviceToken, SystemInfo);
             token = Convert.ToBase64String(Encoding.UTF8.GetBytes(token));
 
             return token;
