@@ -12,7 +12,7 @@ namespace SellerApp
     {
 
         private volatile bool isFirstTime = true;
-        private object initializedMutex = false;
+        private object initializedMutex = new object();
         public App()
         {
             InitializeComponent();
@@ -32,7 +32,7 @@ namespace SellerApp
                     {
                         // The continuation may run off the UI thread, so the page switch is posted
                         // to the main thread.
-                        Device.BeginInvokeOnMainThread(SellAppInitializedActions);
+                        Device.BeginInvokeOnMainThread(SellerAppInitializedActions);
 
                     });
             }
@@ -60,7 +60,7 @@ namespace SellerApp
             }
         }
 
-        void SellAppInitializedActions()
+        void SellerAppInitializedActions()
         {
             if (SellerAppContext.Current.IsUserLoggedIn)
             {
