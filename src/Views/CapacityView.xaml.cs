@@ -17,7 +17,7 @@ namespace SellerApp.Views
 	public partial class CapacityView : ContentView
 	{
         private bool  isFirstActivation = true;
-        private SKCanvasView sKCanvasView;
+        private SKCanvasView canvasView;
 
         #region Mainpage Others Projects
         public static readonly BindableProperty StrokeWidthProperty = BindableProperty.Create(nameof(StrokeWidth), typeof(int), typeof(CapacityView), 25);
@@ -119,15 +119,15 @@ namespace SellerApp.Views
                 // Removes whatever counterGrid held before so the single canvas view is its only
                 // child.
                 this.counterGrid.Children.Clear();
-                sKCanvasView = new SKCanvasView();
-                sKCanvasView.PaintSurface += this.canvasViewPaintSurface;
-                this.counterGrid.Children.Add(sKCanvasView);
+                canvasView = new SKCanvasView();
+                canvasView.PaintSurface += this.canvasViewPaintSurface;
+                this.counterGrid.Children.Add(canvasView);
                 this.updateCapacityInfo();
             }
             else
             {
-                sKCanvasView.PaintSurface += this.canvasViewPaintSurface;
-                sKCanvasView.InvalidateSurface();
+                canvasView.PaintSurface += this.canvasViewPaintSurface;
+                canvasView.InvalidateSurface();
             }
         }
 
@@ -148,7 +148,7 @@ namespace SellerApp.Views
             var paddingPoints = new Tuple<double,double>((center.X - innerRadius - padding),(center.Y - innerRadius - padding));
             // 180 degrees is the leftmost point of the circle in Skia's angle convention, where
             // the fill begins.
-            var startAngle = (180 );
+            var startAngle = 180;
             var rect = new SKRect((float)paddingPoints.Item1, (float)paddingPoints.Item2, e.Info.Width-(float)paddingPoints.Item1, e.Info.Height-(float)paddingPoints.Item2);
 
             using (var path = new SKPath())
@@ -168,7 +168,7 @@ namespace SellerApp.Views
                 // Fraction of the ring filled, clockwise from the left side: Value 15 with
                 // Capacity 60 gives 0.25 * 360 = 90 degrees. A Capacity of zero makes the float
                 // division infinite or NaN.
-                var sweepAngle = ((float)Value / (float)Capacity) * 360;
+                var sweepAngle = ((float)Value / Capacity) * 360;
                 using (var path = new SKPath())
                 {
                     path.AddArc(rect, startAngle, sweepAngle);

@@ -182,9 +182,8 @@ namespace SellerApp.Code.Proxy {
 						}
 					} else {
 						Task.Run(() => NotifyShopUsers(content.Value<long>("notification_id")));
-						EvaluateQrResponse result = new EvaluateQrResponse(EvaluateQrResponseCodes.Error,
+						return new EvaluateQrResponse(EvaluateQrResponseCodes.Error,
 							content.Value<string>("message"));
-						return result;
 					}
 				} else {
 					throw new ServiceProxyException("Something went wrong");

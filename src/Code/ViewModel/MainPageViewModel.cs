@@ -789,12 +789,7 @@ namespace SellerApp.Code.ViewModel
             // only insert ids that are not already present.
             if (QueueEntries == null)
             {
-                var queueEntries = sortedEntries.Select(entry =>
-                    {
-                        return createQueueEntryViewModel(entry);
-                    });
-
-                QueueEntries = new ObservableListCollection<QueueEntryViewModel>(queueEntries);
+                QueueEntries = new ObservableListCollection<QueueEntryViewModel>(sortedEntries.Select(createQueueEntryViewModel));
                 NewEntriesCount = QueueEntries.Count;
             }
             else
@@ -846,9 +841,7 @@ namespace SellerApp.Code.ViewModel
 
         private QueueEntryViewModel createQueueEntryViewModel(QueueEntry entry)
         {
-            var queueEntryViewModel = new QueueEntryViewModel(entry);
-
-            return queueEntryViewModel;
+            return new QueueEntryViewModel(entry);
         }
 
         /// <summary>

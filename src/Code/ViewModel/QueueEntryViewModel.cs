@@ -220,7 +220,7 @@ namespace SellerApp.Code.ViewModel
         {
             if (entry.EntryType == (int)Codes.EntryTypeCodes.Standard)
             {
-                // No time frame, no appointment timm
+                // No time frame, no appointment time
                 if (entry.AppointedDate == null || entry.AppointedDate.Value.Hour == 23)
                 {
                     return "Sin confirmar hora";
@@ -248,11 +248,11 @@ namespace SellerApp.Code.ViewModel
             }
             else if (entry.EntryType == (int)Codes.EntryTypeCodes.ClickAndCollect)
             {
-                return string.Format("CLICK&COLLECT");
+                return "CLICK&COLLECT";
             }
             else if (entry.EntryType == (int)Codes.EntryTypeCodes.Devolution)
             {
-                return string.Format("DEVOLUCIÓN");
+                return "DEVOLUCIÓN";
             }
 
             return "Sin confirmar";
