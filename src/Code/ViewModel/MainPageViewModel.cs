@@ -17,8 +17,8 @@ namespace SellerApp.Code.ViewModel
     public class MainPageViewModel : ViewModelCore
     {
         private ICommand increaseCapacityCommand;
-        public ICommand decreaseCapacityCommand;
-        public ICommand blockCapacityCommand;
+        private ICommand decreaseCapacityCommand;
+        private ICommand blockCapacityCommand;
         /// <summary>
         /// Event handler for capacity increased handler
         /// </summary>
@@ -452,7 +452,7 @@ namespace SellerApp.Code.ViewModel
         /// <summary>
         /// Command to be executed when a QR is correctly read by the QR reader
         /// </summary>
-        public ICommand evaluateQrCommand;
+        private ICommand evaluateQrCommand;
         /// <summary>
         /// Gets the command to be executed when a QR is correctly read by the QR reader
         /// </summary>
