@@ -164,7 +164,7 @@ namespace SellerApp.Views
                     // example, a width of 320 gives a height of 320, and the 150-high grid shows
                     // only the centred slice of it.
                     scannerView.SetBinding(HeightRequestProperty, new Binding("Width", BindingMode.OneWay, null, null, null, scanScrollView));
-                    scannerView.OnScanResult += scanerOnScanResult;
+                    scannerView.OnScanResult += scannerOnScanResult;
 
                     scanScrollView.Content = scannerView;
                     // Centres the square preview inside the 150-high viewport.
@@ -175,7 +175,7 @@ namespace SellerApp.Views
                     waitActivityIndicator.IsVisible = false;
                     waitActivityIndicator.IsRunning = false;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     maxCount--;
                     if (maxCount == 0)
@@ -206,7 +206,7 @@ namespace SellerApp.Views
         /// Evalúa el QR obtenido en la apps (Realiza tarea en main thread).
         /// </summary>
         /// <param name="result"></param>
-        private void scanerOnScanResult(Result result)
+        private void scannerOnScanResult(Result result)
         {
             // Analysis stops first so the same code is not reported again while the view model
             // evaluates it.
@@ -226,7 +226,7 @@ namespace SellerApp.Views
                 {
                     await Application.Current.MainPage.DisplayAlert("¡Ops!",ex.Message, "Volver");
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
 
                 }
@@ -247,11 +247,11 @@ namespace SellerApp.Views
                 // QueueEntryViewModel, the cast yields null and the general catch shows the alert.
                 PhoneDialer.Open((((View)sender).BindingContext as QueueEntryViewModel).ComposedPhone);
             }
-            catch (FeatureNotSupportedException ex)
+            catch (FeatureNotSupportedException)
             {
                 await Application.Current.MainPage.DisplayAlert("¡Ops!", "No es posible utilizar el teléfono en este dispositivo", "Volver");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert("¡Ops!", "No se puede acceder al teléfono en este momento", "Volver");
             }
@@ -265,7 +265,7 @@ namespace SellerApp.Views
                 // single generic alert.
                 Xamarin.Forms.OpenWhatsApp.Chat.Open((((View)sender).BindingContext as QueueEntryViewModel).ComposedPhone);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 await Application.Current.MainPage.DisplayAlert("¡Ops!", "No se puede acceder a Whatsapp", "Volver");
             }
