@@ -27,16 +27,16 @@ namespace SellerApp.Code.Classes
         /// </summary>
         public static void SaveLanguage(Language lang)
         {
-            using (var conn = new SQLiteConnection(DbProvider.DatabasePath, DbProvider.Flags))
+            using (var conn = new SQLiteConnection(DatabasePath, Flags))
             {
                 // CreateTable leaves an existing table in place, so each call also works on a new
                 // database file.
-                conn.CreateTable<Code.Model.Language>();
-                conn.DeleteAll<Code.Model.Language>();
+                conn.CreateTable<Language>();
+                conn.DeleteAll<Language>();
                 conn.Insert(lang);
 
-                conn.CreateTable<Code.Model.Translation>();
-                conn.DeleteAll<Code.Model.Translation>();
+                conn.CreateTable<Translation>();
+                conn.DeleteAll<Translation>();
                 conn.InsertAll(lang.Translations.ToTranslationList());
             }
         }
@@ -47,7 +47,7 @@ namespace SellerApp.Code.Classes
         /// </summary>
         public static Language LoadLanguage()
         {
-            using (var conn = new SQLiteConnection(DbProvider.DatabasePath, DbProvider.Flags))
+            using (var conn = new SQLiteConnection(DatabasePath, Flags))
             {
                 conn.CreateTable<Language>();
                 var languages = conn.Table<Language>().ToList();

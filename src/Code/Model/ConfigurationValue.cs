@@ -44,9 +44,9 @@ namespace SellerApp.Code.Model {
 		public static ConfigurationValue GetConfigurationValue (string key) {
 			// Null or blank keys and an empty cache return null without searching.
 			if (!string.IsNullOrWhiteSpace(key) && ConfigurationValues.Any()) {
-				ConfigurationValue retrivedValue = ConfigurationValues.Find(cv => cv.Key == key);
-				if (retrivedValue != null) {
-					return retrivedValue;
+				ConfigurationValue retrievedValue = ConfigurationValues.Find(cv => cv.Key == key);
+				if (retrievedValue != null) {
+					return retrievedValue;
 				}
 			}
 			return null;
